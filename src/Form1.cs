@@ -62,7 +62,7 @@ namespace MideTix
             // Logs go to an EnvLog folder beside the startup folder, e.g. StartupPath C:\App\Setup
             // gives C:\App\EnvLog\NetLog.txt. /norestart defers any reboot to the prompt shown
             // after the logs are read.
-            processInfo.Arguments = string.Format("/Q /norestart /log \"{0}\\{1}.txt\"", Application.StartupPath.Substring(0,Application.StartupPath.LastIndexOf("\\")).Trim('\\')+"\\EnvLog",logName);
+            processInfo.Arguments = string.Format("/Q /norestart /log \"{0}\\{1}.txt\"", Path.GetDirectoryName(Application.StartupPath)+"\\EnvLog",logName);
             Process process= Process.Start(processInfo);
             process.WaitForExit();
         }
@@ -116,7 +116,7 @@ namespace MideTix
         private void ReadLogFile()
         {
             bool iniue = false;
-            string fileName = Application.StartupPath.Substring(0, Application.StartupPath.LastIndexOf("\\")).Trim('\\') + "\\EnvLog\\NetLog.txt";
+            string fileName = Path.GetDirectoryName(Application.StartupPath) + "\\EnvLog\\NetLog.txt";
 
             if (File.Exists(fileName))
             {
@@ -136,7 +136,7 @@ namespace MideTix
                
             }
 
-             fileName = Application.StartupPath.Substring(0, Application.StartupPath.LastIndexOf("\\")).Trim('\\') + "\\EnvLog\\VC201386Log.txt";
+             fileName = Path.GetDirectoryName(Application.StartupPath) + "\\EnvLog\\VC201386Log.txt";
 
             if (File.Exists(fileName))
             {
@@ -164,7 +164,7 @@ namespace MideTix
 
             }
 
-             fileName = Application.StartupPath.Substring(0, Application.StartupPath.LastIndexOf("\\")).Trim('\\') + "\\EnvLog\\VC201364Log.txt";
+             fileName = Path.GetDirectoryName(Application.StartupPath) + "\\EnvLog\\VC201364Log.txt";
 
             if (File.Exists(fileName))
             {
