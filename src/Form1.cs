@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Windows.Forms;
@@ -14,6 +15,8 @@ namespace MideTix
         public string sPgmArgs;
         private bool installFinish = false;
         private string installName;
+        // Logs of the installers started by this run; ReadLogFile skips any left by an earlier run.
+        private List<string> installLogs = new List<string>();
 
         public Form1()
         {
@@ -63,8 +66,10 @@ namespace MideTix
             // gives C:\App\EnvLog\NetLog.txt. /norestart defers any reboot to the prompt shown
             // after the logs are read.
             processInfo.Arguments = string.Format("/Q /norestart /log \"{0}\\{1}.txt\"", Path.GetDirectoryName(Application.StartupPath)+"\\EnvLog",logName);
+            installLogs.Add(logName);
             Process process= Process.Start(processInfo);
             process.WaitForExit();
+            process.Dispose();
         }
         private void InstallSoftware()
         {
@@ -103,6 +108,7 @@ namespace MideTix
                 labDoingName.Text ="系统安装完成";
                 timer1.Stop();
                 ReadLogFile();
+                return;
             }
             // Each 5-second tick adds 2 but stays below Maximum, so the bar only fills once
             // installFinish is set. With one package missing, Maximum 33 stops at 32 after 16
@@ -118,7 +124,7 @@ namespace MideTix
             bool iniue = false;
             string fileName = Path.GetDirectoryName(Application.StartupPath) + "\\EnvLog\\NetLog.txt";
 
-            if (File.Exists(fileName))
+            if (installLogs.Contains("NetLog") && File.Exists(fileName))
             {
                 string[] stringArr = File.ReadAllLines(fileName);             
                 // Only the last two lines of each log are checked for the result.
@@ -138,7 +144,7 @@ namespace MideTix
 
              fileName = Path.GetDirectoryName(Application.StartupPath) + "\\EnvLog\\VC201386Log.txt";
 
-            if (File.Exists(fileName))
+            if (installLogs.Contains("VC201386Log") && File.Exists(fileName))
             {
                 string[] stringArr = File.ReadAllLines(fileName);
                 string txt = stringArr[stringArr.Length - 2] + stringArr[stringArr.Length - 1];
@@ -166,7 +172,7 @@ namespace MideTix
 
              fileName = Path.GetDirectoryName(Application.StartupPath) + "\\EnvLog\\VC201364Log.txt";
 
-            if (File.Exists(fileName))
+            if (installLogs.Contains("VC201364Log") && File.Exists(fileName))
             {
                 string[] stringArr = File.ReadAllLines(fileName);
                 string txt = stringArr[stringArr.Length - 2] + stringArr[stringArr.Length - 1];
