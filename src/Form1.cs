@@ -121,7 +121,7 @@ namespace MideTix
         }
         private void ReadLogFile()
         {
-            bool iniue = false;
+            bool needRestart = false;
             string fileName = Path.GetDirectoryName(Application.StartupPath) + "\\EnvLog\\NetLog.txt";
 
             if (installLogs.Contains("NetLog") && File.Exists(fileName))
@@ -135,7 +135,7 @@ namespace MideTix
                     // needs a reboot.
                     if (txt.Contains("0x80070BC2") || txt.Contains("请求的操作成功。直到重新启动系统前更改将不会生效"))
                     {
-                        iniue = true;
+                        needRestart = true;
                   
                     }
                 }
@@ -152,7 +152,7 @@ namespace MideTix
                 {
                     if (txt.Contains("restarting: Yes"))
                     {
-                        iniue = true;
+                        needRestart = true;
                     }
                     
                 }
@@ -180,7 +180,7 @@ namespace MideTix
                 {
                     if (txt.Contains("restarting: Yes"))
                     {
-                        iniue = true;
+                        needRestart = true;
                     }
                 }
                 else
@@ -195,7 +195,7 @@ namespace MideTix
 
             }
           
-            if (iniue)
+            if (needRestart)
             {
 
                 DialogResult dr = MessageBox.Show("环境安装完成，直到重新启动系统前更改将不会生效，是否在5秒后重启", "系统重启", MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
