@@ -201,7 +201,7 @@ namespace MideTix
                 DialogResult dr = MessageBox.Show("环境安装完成，直到重新启动系统前更改将不会生效，是否在5秒后重启", "系统重启", MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
                 if (dr == DialogResult.Yes)
                 {
-                    Process pcs = Process.Start("shutdown", "/r /t 5");
+                    Process.Start("shutdown", "/r /t 5");
                 }
 
             }
